@@ -6,7 +6,7 @@ using Repository;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Windows.Input;
-using Default;
+using Datatmp = Klinik.Menu.AdminPage.Datatmp;
 
 namespace Klinik.Menu
 {

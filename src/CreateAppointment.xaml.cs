@@ -131,7 +131,7 @@ namespace Klinik.Menu
             // that second call do nothing.
             if (ApointmentAnimals.SelectedIndex > 0)
             {
-                Default.Datatmp temp = new Default.Datatmp();
+                AdminPage.Datatmp temp = new AdminPage.Datatmp();
 
                 Repo<tblAnimal> repo = new Repo<tblAnimal>();
                 // SelectedValuePath is "Tag", so SelectedValue is the animal id string stored in
@@ -196,7 +196,7 @@ namespace Klinik.Menu
 
                     // Each animal in the list becomes one reference row, and an empty list saves
                     // the appointment with no animals.
-                    foreach (Default.Datatmp a in ApointmentAnimalList.Items)
+                    foreach (AdminPage.Datatmp a in ApointmentAnimalList.Items)
                     {
                         tblAppointments_AnimalReferences tempappoint1 = new tblAppointments_AnimalReferences();
                         tempappoint1.tblAnimalfldId = a.fldId;
@@ -214,7 +214,7 @@ namespace Klinik.Menu
             // The clicked button's DataContext is its row, so selecting it makes SelectedIndex
             // point at that row for the RemoveAt below.
             ApointmentAnimalList.SelectedItem = ((Button)sender).DataContext;
-            Default.Datatmp tmp = (Default.Datatmp)ApointmentAnimalList.SelectedItem;
+            AdminPage.Datatmp tmp = (AdminPage.Datatmp)ApointmentAnimalList.SelectedItem;
             ComboBoxItem comboBoxItem = new ComboBoxItem();
             comboBoxItem.Tag = tmp.fldId.ToString();
             comboBoxItem.Content = tmp.ApointmentAddAnimalName;

@@ -75,6 +75,11 @@ namespace Klinik.Menu
             var size = 20; //Default -------------------------------------
             var pageCount = 1;
             List<tblFakturaReturn> x = new List<tblFakturaReturn>();
+            // The rows of an earlier fill are removed first, so a reload does not repeat them.
+            System.Windows.Application.Current.Dispatcher.Invoke(DispatcherPriority.Send, new ThreadStart(delegate
+            {
+                this.lstTest.Items.Clear();
+            }));
             if(type == 1)
             {
                 // The page count and the page queries must use the same period type and page size.
@@ -560,8 +565,8 @@ namespace Klinik.Menu
 
             fct.Update(f);
             // This runs on the UI thread, so the Dispatcher.Invoke calls inside FillIncomeList run
-            // their delegates directly. Type 0 falls through to the by-day queries.
-            FillIncomeList(0);
+            // their delegates directly. The screen's own period is loaded again.
+            FillIncomeList(staticData.IncomeType);
         }
 
         private void Button_Click(object sender, RoutedEventArgs e)

@@ -608,8 +608,7 @@ namespace Klinik.Menu
 
                             ddlDyr.Items.Add(item1);
                     }
-                    // Sets SelectedItem to an int, not to an item.
-                    ddlDyr.SelectedItem = 0;
+                    ddlDyr.SelectedIndex = 0;
                 }
             }
         }

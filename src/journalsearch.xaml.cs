@@ -127,9 +127,9 @@ namespace Klinik.Menu
                 tb.FontWeight = FontWeights.Bold;
                 tb.HorizontalAlignment = HorizontalAlignment.Center;
                 tb.Text = journals[k].fldOwnerName;
-                // The journal id goes into the element name, so the click handler can read it back
+                // The owner's id goes into the element name, so the click handler can read it back
                 // after the '_'.
-                tb.Name = "tb_" + journals[k].fldId;
+                tb.Name = "tb_" + journals[k].tblCustomerfldId;
                 tb.MouseLeftButtonUp += Tb_MouseLeftButtonUp;
                 tb.MouseEnter += Tb_MouseEnter;
                 tb.MouseLeave += Tb_MouseLeave;
