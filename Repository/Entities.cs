@@ -176,13 +176,11 @@ namespace Repository
         public DateTime fldDate { get; set; }
     }
 
-    public class tblSMSBeskedSent
+    /// <summary>
+    /// A sent SMS: the columns of tblSMSBesked in a table of its own.
+    /// </summary>
+    public class tblSMSBeskedSent : tblSMSBesked
     {
-        public int fldId { get; set; }
-        public int fldCustomerid { get; set; }
-        public string fldtlf { get; set; }
-        public string fldBesked { get; set; }
-        public DateTime fldDate { get; set; }
     }
 
     public class tblApotek

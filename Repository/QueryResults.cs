@@ -15,14 +15,8 @@ namespace Repository
     /// <summary>
     /// An appointment with its customer's name and phone.
     /// </summary>
-    public class tblAppointmentReturn
+    public class tblAppointmentReturn : tblAppointments
     {
-        public int fldId { get; set; }
-        public int tblCustomerfldId { get; set; }
-        public string fldText { get; set; }
-        public DateTime fldDate { get; set; }
-        public TimeSpan fldTime { get; set; }
-        public int fldRowNumber { get; set; }
         public string fldName { get; set; }
         public string fldPhone { get; set; }
     }
@@ -85,12 +79,7 @@ namespace Repository
         public string fldDate { get; set; }
     }
 
-    public class tblSMSBeskedSentReturn
+    public class tblSMSBeskedSentReturn : tblSMSBeskedReturn
     {
-        public int fldCustomerid { get; set; }
-        public string fldCustomerName { get; set; }
-        public string fldtlf { get; set; }
-        public string fldBesked { get; set; }
-        public string fldDate { get; set; }
     }
 }

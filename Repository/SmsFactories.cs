@@ -18,10 +18,10 @@ namespace Repository
         private const string Newest = "SELECT s.fldCustomerid, c.fldName AS fldCustomerName, s.fldtlf, s.fldBesked, s.fldDate AS smsDate FROM {0} s " +
             "LEFT JOIN tblCustomer c ON c.fldId = s.fldCustomerid ORDER BY s.fldDate DESC, s.fldId DESC LIMIT @p0";
 
-        private static R ReadSms<R>(SqliteDataReader reader) where R : new()
+        private static R ReadSms<R>(SqliteDataReader reader) where R : tblSMSBeskedReturn, new()
         {
             R sms = Database.Read<R>(reader);
-            typeof(R).GetProperty("fldDate").SetValue(sms, reader.IsDBNull(4) ? "" : reader.GetDateTime(4).ToString());
+            sms.fldDate = reader.IsDBNull(4) ? "" : reader.GetDateTime(4).ToString();
             return sms;
         }
 
