@@ -75,11 +75,6 @@ namespace Klinik.Menu
             var size = 20; //Default -------------------------------------
             var pageCount = 1;
             List<tblFakturaReturn> x = new List<tblFakturaReturn>();
-            // The rows of an earlier fill are removed first, so a reload does not repeat them.
-            System.Windows.Application.Current.Dispatcher.Invoke(DispatcherPriority.Send, new ThreadStart(delegate
-            {
-                this.lstTest.Items.Clear();
-            }));
             if(type == 1)
             {
                 // The page count and the page queries must use the same period type and page size.
@@ -565,7 +560,8 @@ namespace Klinik.Menu
 
             fct.Update(f);
             // This runs on the UI thread, so the Dispatcher.Invoke calls inside FillIncomeList run
-            // their delegates directly. The screen's own period is loaded again.
+            // their delegates directly. The screen's own period is loaded again into an emptied list.
+            this.lstTest.Items.Clear();
             FillIncomeList(staticData.IncomeType);
         }
 
