@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Linq;
 
 namespace Repository
 {
@@ -42,8 +41,7 @@ namespace Repository
         /// </summary>
         public tblCustomer SearchCustomerByPHone(string phone)
         {
-            return Database.Query("SELECT * FROM tblCustomer WHERE fldOffline = 0 AND instr(';' || fldPhone || ';', ';' || @p0 || ';') > 0 ORDER BY fldId LIMIT 1",
-                Database.Read<tblCustomer>, phone).DefaultIfEmpty(new tblCustomer()).First();
+            return Database.First<tblCustomer>("SELECT * FROM tblCustomer WHERE fldOffline = 0 AND instr(';' || fldPhone || ';', ';' || @p0 || ';') > 0 ORDER BY fldId LIMIT 1", phone);
         }
 
         /// <summary>
@@ -82,8 +80,7 @@ namespace Repository
         /// </summary>
         public tblJournal GetNewestJournalByAnimalId(int animalId)
         {
-            return Database.Query("SELECT * FROM tblJournal WHERE tblAnimalfldId = @p0 ORDER BY fldDate DESC, fldId DESC LIMIT 1", Database.Read<tblJournal>, animalId)
-                .DefaultIfEmpty(new tblJournal()).First();
+            return Database.First<tblJournal>("SELECT * FROM tblJournal WHERE tblAnimalfldId = @p0 ORDER BY fldDate DESC, fldId DESC LIMIT 1", animalId);
         }
     }
 }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using Microsoft.Data.Sqlite;
 
 namespace Repository
@@ -13,7 +14,7 @@ namespace Repository
     public static class Database
     {
         /// <summary>
-        /// A relative file name puts the database beside the program's working folder.
+        /// A relative file name puts the database in the program's working folder.
         /// </summary>
         public static string ConnectionString = "Data Source=Klinik.db";
 
@@ -107,6 +108,14 @@ namespace Repository
                 property.SetValue(row, value);
             }
             return row;
+        }
+
+        /// <summary>
+        /// The first row the query gives, or a new R (fldId 0) when it gives none.
+        /// </summary>
+        internal static R First<R>(string sql, params object[] values) where R : new()
+        {
+            return Query(sql, Read<R>, values).DefaultIfEmpty(new R()).First();
         }
 
         /// <summary>

@@ -18,7 +18,7 @@ namespace Repository
         /// </summary>
         public T Get(int id)
         {
-            return Database.Query("SELECT * FROM " + table + " WHERE fldId = @p0", Database.Read<T>, id).DefaultIfEmpty(new T()).First();
+            return Database.First<T>("SELECT * FROM " + table + " WHERE fldId = @p0", id);
         }
 
         public List<T> GetAll()

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Linq;
 
 namespace Repository
 {
@@ -51,8 +50,7 @@ namespace Repository
         /// </summary>
         public tblJournalTemplateItem GetTemplateJournalItemByTemplateId(int id)
         {
-            return Database.Query("SELECT * FROM tblJournalTemplateItem WHERE tblTemplateId = @p0 ORDER BY fldId LIMIT 1", Database.Read<tblJournalTemplateItem>, id)
-                .DefaultIfEmpty(new tblJournalTemplateItem()).First();
+            return Database.First<tblJournalTemplateItem>("SELECT * FROM tblJournalTemplateItem WHERE tblTemplateId = @p0 ORDER BY fldId LIMIT 1", id);
         }
     }
 
@@ -63,8 +61,7 @@ namespace Repository
         /// </summary>
         public TblTemplateRecept GetTemplateReceptItemByTemplateId(int id)
         {
-            return Database.Query("SELECT * FROM TblTemplateRecept WHERE tblTemplateid = @p0 ORDER BY fldId LIMIT 1", Database.Read<TblTemplateRecept>, id)
-                .DefaultIfEmpty(new TblTemplateRecept()).First();
+            return Database.First<TblTemplateRecept>("SELECT * FROM TblTemplateRecept WHERE tblTemplateid = @p0 ORDER BY fldId LIMIT 1", id);
         }
     }
 }
