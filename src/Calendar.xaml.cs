@@ -234,32 +234,37 @@ namespace Klinik.Menu
             appointment_Factory appointmentrepo = new appointment_Factory();
             int j = -1;
             DateTime Searchdate = new DateTime();
+            StackPanel sp = null;
             foreach (tblAppointmentReturn a in appointments)
             {
                 if (Searchdate != a.fldDate)
                 {
                     Searchdate = a.fldDate;
                     j++;
-                }
 
-                Border Score = new Border();
-                Score.BorderThickness = new Thickness(0, 0, 1, 0);
-                Score.BorderBrush = Brushes.Black;
-                StackPanel sp = new StackPanel();
-                // Search columns get a plain TextBlock header, so unlike the day view they carry
-                // no income link.
-                TextBlock DateTextBlock = new TextBlock();
-                DateTextBlock.Width = 260;
-                DateTextBlock.Text = Searchdate.ToShortDateString();
-                DateTextBlock.Background = new SolidColorBrush(Color.FromRgb(212, 212, 217));
-                DateTextBlock.Padding = new Thickness(0, 5, 0, 5);
-                DateTextBlock.TextAlignment = System.Windows.TextAlignment.Center;
-                DateTextBlock.FontSize = 16;
-                DateTextBlock.FontWeight = FontWeights.Bold;
-                sp.Children.Add(DateTextBlock);
-                ColumnDefinition colDef = new ColumnDefinition();
-                colDef.Width = new GridLength(260);
-                lwCalendar.ColumnDefinitions.Add(colDef);
+                    Border Score = new Border();
+                    Score.BorderThickness = new Thickness(0, 0, 1, 0);
+                    Score.BorderBrush = Brushes.Black;
+                    sp = new StackPanel();
+                    // A new date starts a column of its own, which the later appointments of that
+                    // date join. Search columns get a plain TextBlock header, so unlike the day
+                    // view they carry no income link.
+                    TextBlock DateTextBlock = new TextBlock();
+                    DateTextBlock.Width = 260;
+                    DateTextBlock.Text = Searchdate.ToShortDateString();
+                    DateTextBlock.Background = new SolidColorBrush(Color.FromRgb(212, 212, 217));
+                    DateTextBlock.Padding = new Thickness(0, 5, 0, 5);
+                    DateTextBlock.TextAlignment = System.Windows.TextAlignment.Center;
+                    DateTextBlock.FontSize = 16;
+                    DateTextBlock.FontWeight = FontWeights.Bold;
+                    sp.Children.Add(DateTextBlock);
+                    ColumnDefinition colDef = new ColumnDefinition();
+                    colDef.Width = new GridLength(260);
+                    lwCalendar.ColumnDefinitions.Add(colDef);
+                    Grid.SetColumn(Score, j);
+                    Score.Child = sp;
+                    lwCalendar.Children.Add(Score);
+                }
                 customer_factory repo = new customer_factory();
 
                 string tekst = a.fldRowNumber.ToString();
@@ -275,11 +280,6 @@ namespace Klinik.Menu
                 Expander ex = AddItem(a.tblCustomerfldId,a.fldId,a.fldName, phone, tekst, a.fldText);
                 ex.Tag = a.fldId;            
                 sp.Children.Add(ex);
-
-
-                Grid.SetColumn(Score, j);
-                Score.Child = sp;
-                lwCalendar.Children.Add(Score);
             }
         }
 
@@ -629,10 +629,12 @@ namespace Klinik.Menu
         private void btnYearClick(object sender, RoutedEventArgs e)
         {
             DateTime date;
-            // Only the year is taken from the tag. The month and day stay as they were, and the
-            // month buttons are shown next.
+            // Only the year is taken from the tag. The month stays as it was, the day is kept
+            // valid for it (29 February becomes 28 in a common year), and the month buttons are
+            // shown next.
             DateTime.TryParse(((Button)sender).Tag.ToString().Replace("Year:", ""), out date);
             selectedYear = date.Year;
+            selectedDate = Math.Min(selectedDate, DateTime.DaysInMonth(selectedYear, selectedMonth));
             btnYear.Content = selectedYear;
             btnMonth_Click(this, new RoutedEventArgs());
         }

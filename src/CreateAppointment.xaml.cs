@@ -260,7 +260,7 @@ namespace Klinik.Menu
                 AnimalAddExtra.Text = "";
 
                 // The combo box is rebuilt from the database so the new animal appears, with the
-                // placeholder again at index 0.
+                // placeholder again at index 0. Animals already in the list stay out of it.
                 ApointmentAnimals.Items.Clear();
                 Animal_Factory factory = new Animal_Factory();
 
@@ -271,6 +271,8 @@ namespace Klinik.Menu
 
                 foreach (tblAnimal a in factory.GetAnimalsByUserId(apointmentUserId))
                 {
+                    if (ApointmentAnimalList.Items.Cast<AdminPage.Datatmp>().Any(d => d.fldId == a.fldId))
+                        continue;
                     comboBoxItem = new ComboBoxItem();
                     comboBoxItem.Tag = a.fldId.ToString();
                     comboBoxItem.Content = a.fldName;
@@ -296,6 +298,8 @@ namespace Klinik.Menu
 
                 ApointmentAddNametxt.Text = tempCustomer.fldName;
 
+                // Animals picked for an earlier customer do not belong to this one.
+                ApointmentAnimalList.Items.Clear();
                 ApointmentAnimals.Items.Clear();
                 Animal_Factory factory = new Animal_Factory();
 
@@ -367,6 +371,7 @@ namespace Klinik.Menu
                 if (newCustomer.fldPhone != null)
                     ApointmentAddTlftxt.Text = newCustomer.fldPhone.Split(';')[0];
 
+                ApointmentAnimalList.Items.Clear();
                 ApointmentAnimals.Items.Clear();
                 Animal_Factory factory = new Animal_Factory();
 

@@ -75,6 +75,11 @@ namespace Klinik.Menu
             var size = 20; //Default -------------------------------------
             var pageCount = 1;
             List<tblFakturaReturn> x = new List<tblFakturaReturn>();
+            // The rows of an earlier fill are removed first, so a reload does not repeat them.
+            System.Windows.Application.Current.Dispatcher.Invoke(DispatcherPriority.Send, new ThreadStart(delegate
+            {
+                this.lstTest.Items.Clear();
+            }));
             if(type == 1)
             {
                 // The page count and the page queries must use the same period type and page size.
@@ -491,11 +496,13 @@ namespace Klinik.Menu
 
             ////Setting sum for Pris and Moms
             var excelCellSum = ws.Range["E" + i, "E" + i];
-            args = new object[1] { "=SUM(E2:E" + (i - 1) + ")" };
+            // With no rows the total is 0: a range up to row i - 1 would then hold the total's
+            // own cell.
+            args = new object[1] { i > 2 ? "=SUM(E2:E" + (i - 1) + ")" : "0" };
             excelCellSum.NumberFormat = "#,##0.00;#, -##0.00";
             excelCellSum.GetType().InvokeMember("Value", BindingFlags.SetProperty, null, excelCellSum, args);
             excelCellSum = ws.Range["F" + i, "F" + i];
-            args = new object[1] { "=SUM(F2:F" + (i - 1) + ")" };
+            args = new object[1] { i > 2 ? "=SUM(F2:F" + (i - 1) + ")" : "0" };
             // The price total shows negatives in brackets, while the other number cells use the
             // "#, -##0.00" negative section.
             excelCellSum.NumberFormat = "#,##0.00;(#,##0.00)";
@@ -560,8 +567,7 @@ namespace Klinik.Menu
 
             fct.Update(f);
             // This runs on the UI thread, so the Dispatcher.Invoke calls inside FillIncomeList run
-            // their delegates directly. The screen's own period is loaded again into an emptied list.
-            this.lstTest.Items.Clear();
+            // their delegates directly. The screen's own period is loaded again.
             FillIncomeList(staticData.IncomeType);
         }
 

@@ -264,19 +264,20 @@ namespace Klinik.Menu
             byte[] userPassword = System.Text.Encoding.UTF8.GetBytes("");
             byte[] ownerPassword = System.Text.Encoding.UTF8.GetBytes("World");
 
-            // DateTime.Now gives a time of day with colons, which Windows file names cannot hold,
-            // so they become underscores.
+            // DateTime.Now gives a time of day with colons, and in some cultures a date with
+            // slashes, which Windows file names cannot hold, so they become underscores.
             string fileName = "Recept" + DateTime.Now + ".pdf";
-            fileName = fileName.Replace(':', '_');
+            fileName = fileName.Replace(':', '_').Replace('/', '_');
 
 
 
 
 
-            string apo = txtApotek.Text;
-            string name = txtName.Text;
-            string adr = txtAdresse.Text;
-            string post = txtPostnr.Text;
+            // The texts go into XHTML, so '&', '<' and '>' are written as entities.
+            string apo = WebUtility.HtmlEncode(txtApotek.Text);
+            string name = WebUtility.HtmlEncode(txtName.Text);
+            string adr = WebUtility.HtmlEncode(txtAdresse.Text);
+            string post = WebUtility.HtmlEncode(txtPostnr.Text);
 
 
 
@@ -341,12 +342,12 @@ namespace Klinik.Menu
                 strBuilder.Append("<tr>");
                 strBuilder.Append("<td style=\"vertical-align: top; border-bottom: 1px solid black; border-right: 1px solid black; \">");
                 strBuilder.Append("<font size=\"3\" face=\"Calibri\">");
-                strBuilder.Append(obj.Recept);
+                strBuilder.Append(WebUtility.HtmlEncode(obj.Recept));
                 strBuilder.Append("</font>");
                 strBuilder.Append("</td>");
                 // Varighed has no column of its own and is shown under Dosis as "i <varighed>".
-                strBuilder.Append("<td style=\"vertical-align: top; border-bottom: 1px solid black;border-right: 1px solid black;\" align=\"left\"><font size=\"3\" face=\"Calibri\">" + obj.Dosis + "<br/>i " + obj.Varighed + "</font></td>");
-                strBuilder.Append("<td style=\"vertical-align: top;border-bottom: 1px solid black; border-right: 1px solid black;\"><font size=\"3\" face=\"Calibri\">" + obj.For + "</font></td>");
+                strBuilder.Append("<td style=\"vertical-align: top; border-bottom: 1px solid black;border-right: 1px solid black;\" align=\"left\"><font size=\"3\" face=\"Calibri\">" + WebUtility.HtmlEncode(obj.Dosis) + "<br/>i " + WebUtility.HtmlEncode(obj.Varighed) + "</font></td>");
+                strBuilder.Append("<td style=\"vertical-align: top;border-bottom: 1px solid black; border-right: 1px solid black;\"><font size=\"3\" face=\"Calibri\">" + WebUtility.HtmlEncode(obj.For) + "</font></td>");
                 strBuilder.Append("</tr>");
             }
 
@@ -362,28 +363,33 @@ namespace Klinik.Menu
             if (!Directory.Exists(GetDropBoxPath() + "\\ZALVEZO\\Recept\\" + DateTime.Now.Year + "\\" + string.Format("{0:00}", DateTime.Now.Month)))
             { Directory.CreateDirectory(GetDropBoxPath() + "\\ZALVEZO\\Recept\\" + DateTime.Now.Year + "\\" + string.Format("{0:00}", DateTime.Now.Month)); }
 
-            String path = GetDropBoxPath() + "\\ZALVEZO\\Recept\\" + fileName;
+            String path = GetDropBoxPath() + "\\ZALVEZO\\Recept\\" + DateTime.Now.Year + "\\" + string.Format("{0:00}", DateTime.Now.Month) + "\\" + fileName;
 
-            FileStream fs = new FileStream(System.IO.Path.GetTempPath() + fileName, FileMode.Create);
+            // The stream is closed also when the image or the markup fails, so the temp file is
+            // not left locked.
+            using (FileStream fs = new FileStream(System.IO.Path.GetTempPath() + fileName, FileMode.Create))
+            {
+                iTextSharp.text.pdf.PdfWriter writer = iTextSharp.text.pdf.PdfWriter.GetInstance(doc, fs);
+                // Readers may only print. STANDARD_ENCRYPTION_128 is iText's 128-bit RC4 mode.
+                writer.SetEncryption(userPassword, ownerPassword, iTextSharp.text.pdf.PdfWriter.ALLOW_PRINTING, iTextSharp.text.pdf.PdfWriter.STANDARD_ENCRYPTION_128);
 
-            iTextSharp.text.pdf.PdfWriter writer = iTextSharp.text.pdf.PdfWriter.GetInstance(doc, fs);
-            // Readers may only print. STANDARD_ENCRYPTION_128 is iText's 128-bit RC4 mode.
-            writer.SetEncryption(userPassword, ownerPassword, iTextSharp.text.pdf.PdfWriter.ALLOW_PRINTING, iTextSharp.text.pdf.PdfWriter.STANDARD_ENCRYPTION_128);
+                doc.Open();
 
-            doc.Open();
+                // The image is added before the HTML is parsed, so it sits at the page origin
+                // beneath the text.
+                iTextSharp.text.Image jpg = iTextSharp.text.Image.GetInstance(AppDomain.CurrentDomain.BaseDirectory + "\\Grafik\\Untitled-1.png");
+                jpg.SetAbsolutePosition(0, 0); // activate the image path show in the left corner of the pdf
+                doc.Add(jpg);
 
-            // The image is added before the HTML is parsed, so it sits at the page origin beneath
-            // the text.
-            iTextSharp.text.Image jpg = iTextSharp.text.Image.GetInstance(AppDomain.CurrentDomain.BaseDirectory + "\\Grafik\\Untitled-1.png");
-            jpg.SetAbsolutePosition(0, 0); // activate the image path show in the left corner of the pdf
-            doc.Add(jpg);
+                iTextSharp.tool.xml.XMLWorkerHelper worker = iTextSharp.tool.xml.XMLWorkerHelper.GetInstance();
 
-            iTextSharp.tool.xml.XMLWorkerHelper worker = iTextSharp.tool.xml.XMLWorkerHelper.GetInstance();
+                TextReader reader = new StringReader(strBuilder.ToString());
+                worker.ParseXHtml(writer, doc, reader);
 
-            TextReader reader = new StringReader(strBuilder.ToString());
-            worker.ParseXHtml(writer, doc, reader);
-
-            doc.Close();
+                doc.Close();
+            }
+            // The printed PDF is kept in the month's archive folder made above.
+            File.Copy(System.IO.Path.GetTempPath() + fileName, path, true);
 
             // btnGem_Click reads printFile right after this returns, so it must be set before any
             // print is attempted.

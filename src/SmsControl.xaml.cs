@@ -53,6 +53,13 @@ namespace Klinik.Menu
                 btn_Vactext.IsEnabled = false;
                 btn_Appointmenttext.IsEnabled = false;
             }
+            // The shared worker keeps no hold on a screen that is gone: its progress and completion
+            // handlers are taken off again, and the next SmsControl adds its own.
+            Unloaded += delegate
+            {
+                staticData.MassSmsPrepWorker.ProgressChanged -= Worker_ProgressChanged;
+                staticData.MassSmsPrepWorker.RunWorkerCompleted -= Worker_RunWorkerCompleted;
+            };
             //sms grids populeres
             Thread thread = new Thread(delegate () { FillMessageGrids(); });
             // The grids are filled from a separate thread. FillMessageGrids marshals each
@@ -67,9 +74,17 @@ namespace Klinik.Menu
             // Duplicates are derived rather than counted. Every customer is either invalid, a
             // first-seen number, or a repeat. Example: 100 customers, 90 unique numbers and 4
             // invalid gives 100 - 90 - 4 = 6 duplicates.
-            progressBartext.Text = "Done\n" +
-                "Kunne ikke sende til " + staticData.ErrorCustomers.Count + " kunder da disse ikke har et gyldigt mobilnummer\n Der var " +
-                (staticData.MassSmsCount - staticData.PhoneList.Count - staticData.ErrorCustomers.Count) + " duplikater af mobil numre";
+            // A run that failed shows its error, not a summary of the part it got through.
+            if (e.Error != null)
+            {
+                progressBartext.Text = "Fejl: " + e.Error.Message;
+            }
+            else
+            {
+                progressBartext.Text = "Done\n" +
+                    "Kunne ikke sende til " + staticData.ErrorCustomers.Count + " kunder da disse ikke har et gyldigt mobilnummer\n Der var " +
+                    (staticData.MassSmsCount - staticData.PhoneList.Count - staticData.ErrorCustomers.Count) + " duplikater af mobil numre";
+            }
             // The duplicate list is cleared once the summary has been shown. PhoneList and
             // ErrorCustomers are kept until the next run resets them.
             staticData.DuplicatePhoneNumbers = new List<string>();
@@ -94,9 +109,9 @@ namespace Klinik.Menu
             // A single tblMassSms instance is reused for every customer. Only the customer id and
             // phone are overwritten on each pass.
             tblMassSms massSmsItem = new tblMassSms();
-            // text must be assigned before RunWorkerAsync, because this method reads it from the
-            // worker thread.
-            massSmsItem.fldMessage = text;
+            // The text comes as the run's argument, so a worker whose DoWork belongs to an earlier
+            // screen still sends the text of the screen that started this run.
+            massSmsItem.fldMessage = (string)e.Argument;
             massSmsItem.fldDateTime = DateTime.Now;
             massSmsItem.fldSent = false;
             int smsCount = 0;
@@ -112,9 +127,10 @@ namespace Klinik.Menu
                 // Only the part before the first ';' is used when a customer has several numbers.
                 if (massSmsItem.fldPhone.Contains(';'))
                     massSmsItem.fldPhone = massSmsItem.fldPhone.Split(';')[0];
-                // A number counts as valid when it is 8 characters after trimming. The untrimmed
+                // A number counts as valid when it is 8 characters after trimming. The trimmed
                 // value is what gets stored and compared for duplicates.
-                if (massSmsItem.fldPhone.Trim().Length == 8)
+                massSmsItem.fldPhone = massSmsItem.fldPhone.Trim();
+                if (massSmsItem.fldPhone.Length == 8)
                 {
                     // HashSet.Add returns false for a number already queued, so each distinct
                     // number gets one row.
@@ -263,11 +279,13 @@ namespace Klinik.Menu
             text = txtMassSmstext.Text.Replace(Environment.NewLine, "\n"); ;
 
             //backgroundworkeren startes og alle popups opdateres
-            staticData.MassSmsPrepWorker.RunWorkerAsync();
+            staticData.MassSmsPrepWorker.RunWorkerAsync(text);
             PopupMassSmsPrep.IsOpen = true;
             PopupMassSms.IsOpen = false;
             PopupMassSmsPrep.StaysOpen = true;
             btn_OK.IsEnabled = false;
+            // No second run can start while this one is busy.
+            btn_MultiSms.IsEnabled = false;
         }
 
         private void Wrapper_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)

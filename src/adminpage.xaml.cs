@@ -167,6 +167,9 @@ namespace Klinik.Menu
         private void btnSearchForCustomer_Click(object sender, RoutedEventArgs e)
         {
             string searchText = "";
+            // Only the newest search may change the list: rows of a search that a newer one has
+            // replaced in staticData.SearchThread are dropped on the UI thread.
+            Thread search = Thread.CurrentThread;
             
             Application.Current.Dispatcher.Invoke(DispatcherPriority.Send,
                 new ThreadStart(delegate
@@ -179,7 +182,8 @@ namespace Klinik.Menu
                 Application.Current.Dispatcher.Invoke(DispatcherPriority.Send,
                 new ThreadStart(delegate
                 {
-                    SearchResult.Items.Clear();
+                    if (staticData.SearchThread == search)
+                        SearchResult.Items.Clear();
                 }));
                 customer_factory o_customer_factory = new customer_factory();
 
@@ -217,7 +221,8 @@ namespace Klinik.Menu
                         Application.Current.Dispatcher.Invoke(DispatcherPriority.Send,
                         new ThreadStart(delegate
                         {
-                            SearchResult.Items.Add(Data);
+                            if (staticData.SearchThread == search)
+                                SearchResult.Items.Add(Data);
                         }));
                     }
                 }
@@ -319,7 +324,8 @@ namespace Klinik.Menu
         private void btnSearch_Click(object sender, RoutedEventArgs e)
         {
             // A new thread starts on every change to SearchTxt. Its reference replaces the
-            // previous one in staticData.SearchThread, and earlier threads keep running.
+            // previous one in staticData.SearchThread; earlier threads keep running, but no longer
+            // change the list.
             staticData.SearchThread = new Thread(new ThreadStart(delegate
             {
                 btnSearchForCustomer_Click(this, new RoutedEventArgs());

@@ -41,6 +41,9 @@ namespace Klinik.Menu
         private void Search()
         {
             String sok = "";
+            // Only the newest search may change the list: rows of a search that a newer one has
+            // replaced in staticData.SearchThread are dropped on the UI thread.
+            Thread search = Thread.CurrentThread;
             Application.Current.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Send, new ThreadStart(() =>
             {
                 sok = SearchTxt.Text;
@@ -50,7 +53,8 @@ namespace Klinik.Menu
             {
                 Application.Current.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Send, new ThreadStart(() =>
                 {
-                    SearchResult.Items.Clear();
+                    if (staticData.SearchThread == search)
+                        SearchResult.Items.Clear();
                 }));
 
                 customer_factory repo = new customer_factory();
@@ -83,7 +87,8 @@ namespace Klinik.Menu
 
                         Application.Current.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Send, new ThreadStart(() =>
                         {
-                            SearchResult.Items.Add(sdata);
+                            if (staticData.SearchThread == search)
+                                SearchResult.Items.Add(sdata);
                         }));
 
                     }

@@ -221,7 +221,8 @@ namespace Klinik.Menu
         {
             GridViewColumnHeader column = (e.OriginalSource as GridViewColumnHeader);
 
-            if (column != null)
+            // The padding header right of the last column has no content and sorts nothing.
+            if (column != null && column.Content != null)
             {
                 if (column.Content.ToString() == "Navn")
                 {
@@ -282,14 +283,19 @@ namespace Klinik.Menu
         #region Popup
         private void btnBetalingPopupOK_Click(object sender, RoutedEventArgs e)
         {
+            // The amount is read in the current culture. Text that is not a number leaves the
+            // popup open, so the amount can be put right.
+            decimal beloeb;
+            if (!decimal.TryParse(txtIndbetaling.Text, out beloeb))
+            {
+                return;
+            }
             Repo<tblBetaling> betRepo = new Repo<tblBetaling>();
 
             tblBetaling bet = new tblBetaling();
 
             bet.tblFakturaid = faktura.fldId;
-            // Convert.ToDecimal parses with the current culture and throws on text that is not a
-            // number.
-            bet.fldBeloeb = Convert.ToDecimal(txtIndbetaling.Text);
+            bet.fldBeloeb = beloeb;
             bet.fldPayment = 1;
             bet.fldDate = DateTime.Now;
             // The payment type is stored as the combo index plus one.
@@ -297,7 +303,7 @@ namespace Klinik.Menu
 
             // The new remainder is written both on the payment row and on the invoice. faktura
             // must already be set by the "Delbetaling" selection.
-            bet.fldRestBeloeb = faktura.fldRestBetaling = faktura.fldRestBetaling - Convert.ToDecimal(txtIndbetaling.Text);
+            bet.fldRestBeloeb = faktura.fldRestBetaling = faktura.fldRestBetaling - beloeb;
 
             betRepo.Insert(bet);
 

@@ -560,8 +560,8 @@ namespace Repository.Tests
             foreach (tblCustomer customer in new customer_factory().GetAll())
             {
                 massSmsItem.fldCustomerId = customer.fldId;
-                massSmsItem.fldPhone = customer.fldPhone.Split(';')[0];
-                if (massSmsItem.fldPhone.Trim().Length == 8 && phoneList.Add(massSmsItem.fldPhone))
+                massSmsItem.fldPhone = customer.fldPhone.Split(';')[0].Trim();
+                if (massSmsItem.fldPhone.Length == 8 && phoneList.Add(massSmsItem.fldPhone))
                 {
                     smsFac.Insert(massSmsItem);
                 }
