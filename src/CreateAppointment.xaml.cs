@@ -35,7 +35,7 @@ namespace Klinik.Menu
 
             if (staticData.Id > 0)
             {
-                tblCustomer c = ((Repo<tblCustomer>)new customer_factory()).Get(staticData.Id);
+                tblCustomer c = new customer_factory().Get(staticData.Id);
                 // An fldId of 0 or less is taken to mean no customer was returned.
                 if (c.fldId > 0)
                 {
@@ -365,7 +365,7 @@ namespace Klinik.Menu
 
                 CustomerAddPopUp.IsOpen = false;
 
-                newCustomer = ((Repo<tblCustomer>)new customer_factory()).Get(apointmentUserId);
+                newCustomer = new customer_factory().Get(apointmentUserId);
                 apointmentUserId = newCustomer.fldId;
                 ApointmentAddNametxt.Text = newCustomer.fldName;
                 if (newCustomer.fldPhone != null)

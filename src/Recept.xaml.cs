@@ -204,7 +204,7 @@ namespace Klinik.Menu
                 Autocomplete_Factory facAuto = new Autocomplete_Factory();
                 // The Recept text is stored for autocomplete as type 2 only when it is under 500
                 // characters and not already stored.
-                if (txtRecept.Text.Length < 500 && !facAuto.Checkifexists(txtRecept.Text.ToString(), 2))
+                if (txtRecept.Text.Length < 500 && !facAuto.Checkifexists(txtRecept.Text, 2))
                 {
                     tblAutocomplete AutocompleteItem = new tblAutocomplete();
                     AutocompleteItem.fldText = txtRecept.Text;
@@ -225,7 +225,7 @@ namespace Klinik.Menu
             // The pharmacy name is stored before the checks below, so it is saved even when the
             // prescription is not printed.
             var apoFac = new apotek_factory();
-            if (!apoFac.Checkifexists(txtApotek.Text.ToString()))
+            if (!apoFac.Checkifexists(txtApotek.Text))
             {
                 tblApotek apo = new tblApotek();
                 apo.fldApotek = txtApotek.Text.Trim();

@@ -507,7 +507,7 @@ namespace Klinik.Menu
         private void Button_Click(object sender, RoutedEventArgs e)
         {
             lstProdukter.SelectedItem = ((Button)sender).DataContext;
-            templateItemDeleteIds.Add(Convert.ToInt32(((FakturaData)lstProdukter.SelectedItem).id));
+            templateItemDeleteIds.Add(((FakturaData)lstProdukter.SelectedItem).id);
             lstProdukter.Items.RemoveAt(lstProdukter.SelectedIndex);
         }
 
@@ -549,7 +549,7 @@ namespace Klinik.Menu
                         lstProdukter.SelectedItem = ((Button)sender).DataContext;
                         // The row's id is kept so that adding it back carries the id, and the save
                         // updates that row instead of inserting a new one.
-                        templateItemid = Convert.ToInt32(((FakturaData)lstProdukter.SelectedItem).id);
+                        templateItemid = ((FakturaData)lstProdukter.SelectedItem).id;
                         txtProdukt.Text = ((FakturaData)lstProdukter.SelectedItem).Description;
                         cmbYdelse.SelectedValue = ((FakturaData)lstProdukter.SelectedItem).Ydelse;
                         txtAntal.Text = ((FakturaData)lstProdukter.SelectedItem).Count;
@@ -563,7 +563,7 @@ namespace Klinik.Menu
                 {
 
                     lstProdukter.SelectedItem = ((Button)sender).DataContext;
-                    templateItemid = Convert.ToInt32(((FakturaData)lstProdukter.SelectedItem).id);
+                    templateItemid = ((FakturaData)lstProdukter.SelectedItem).id;
                     txtProdukt.Text = ((FakturaData)lstProdukter.SelectedItem).Description;
                     cmbYdelse.SelectedValue = ((FakturaData)lstProdukter.SelectedItem).Ydelse;
                     txtAntal.Text = ((FakturaData)lstProdukter.SelectedItem).Count;
@@ -599,7 +599,7 @@ namespace Klinik.Menu
                     txtProdukt.Text = "";
 
                     lstProdukter.SelectedItem = ((Button)sender).DataContext;
-                    templateItemid = Convert.ToInt32(((FakturaData)lstProdukter.SelectedItem).id);
+                    templateItemid = ((FakturaData)lstProdukter.SelectedItem).id;
                     txtProdukt.Text = ((FakturaData)lstProdukter.SelectedItem).Description;
                     cmbYdelse.SelectedValue = ((FakturaData)lstProdukter.SelectedItem).Ydelse;
                     txtAntal.Text = ((FakturaData)lstProdukter.SelectedItem).Count;
