@@ -187,7 +187,6 @@ namespace Klinik.Menu
                 ColumnDefinition colDef = new ColumnDefinition();
                 colDef.Width = new GridLength(260);
                 lwCalendar.ColumnDefinitions.Add(colDef);
-                customer_factory repo = new customer_factory();
                 for (int I = 0; I < appointments.Count; I++)
                 {
                     string tekst = appointments[I].fldRowNumber.ToString();
@@ -231,7 +230,6 @@ namespace Klinik.Menu
             lwCalendar.RowDefinitions.Clear();
             lwCalendar.ColumnDefinitions.Clear();
             lwCalendar.RowDefinitions.Add(new RowDefinition());
-            appointment_Factory appointmentrepo = new appointment_Factory();
             int j = -1;
             DateTime Searchdate = new DateTime();
             StackPanel sp = null;
@@ -265,8 +263,6 @@ namespace Klinik.Menu
                     Score.Child = sp;
                     lwCalendar.Children.Add(Score);
                 }
-                customer_factory repo = new customer_factory();
-
                 string tekst = a.fldRowNumber.ToString();
                 if (a.fldRowNumber == 0)
                 {
@@ -606,8 +602,6 @@ namespace Klinik.Menu
         }
         private void btnMonth_Click(object sender, RoutedEventArgs e)
         {
-            appointment_Factory repo = new appointment_Factory();
-
             wpDays.Children.Clear();
             for (int fil1 = 1; fil1 < 13; fil1++)
             {

@@ -227,7 +227,6 @@ namespace Klinik.Menu
             AnimalAddPopUp.IsOpen = true;
 
             AnimalAddName.Text = "";
-            AnimalAddName.Text = "";
             AnimalAddRace.Text = "";
             AnimalAddBreed.Text = "";
             AnimalAddBorn.Text = "";
@@ -238,7 +237,7 @@ namespace Klinik.Menu
         private void AnimalAdd_Click(object sender, RoutedEventArgs e)
         {
             // Name, race, type and birth date are required, while chip and extra may be empty.
-            if (AnimalAddName.Text != "" && AnimalAddRace.Text != "" && AnimalAddBreed.Text != "" && AnimalAddBorn.Text != "" && apointmentUserId > 0 && AnimalAddName.Text != "" && AnimalAddBorn.Text != "" && AnimalAddRace.Text != "" && AnimalAddBreed.Text != "")
+            if (AnimalAddName.Text != "" && AnimalAddRace.Text != "" && AnimalAddBreed.Text != "" && AnimalAddBorn.Text != "" && apointmentUserId > 0)
             {
                 Repo<tblAnimal> repo = new Repo<tblAnimal>();
                 tblAnimal animal = new tblAnimal();

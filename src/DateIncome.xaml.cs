@@ -23,14 +23,11 @@ namespace Klinik.Menu
         decimal moms;
         decimal betaling;
         Thread dataThread;
-        SolidColorBrush c;
 
         public DateIncome()
         {
             this.InitializeComponent();
             this.popupdata.IsOpen = true;
-
-            Faktura_Factory ff = new Faktura_Factory();
 
             if (staticData.IncomeType == 1)
             {
@@ -40,10 +37,7 @@ namespace Klinik.Menu
             {
                 // Only the month name is used from this date, so the fixed year does not change
                 // the text. The year shown comes from IncomeDate.Year.
-                var year = 2015;
-                var month = staticData.IncomeDate.Month;
-
-                this.txtDato.Text = new DateTime(year, month, 1).ToString("MMMM", CultureInfo.CreateSpecificCulture("da-DK")) +" " + staticData.IncomeDate.Year;
+                this.txtDato.Text = new DateTime(2015, staticData.IncomeDate.Month, 1).ToString("MMMM", CultureInfo.CreateSpecificCulture("da-DK")) +" " + staticData.IncomeDate.Year;
             }
             else
             {
@@ -65,8 +59,7 @@ namespace Klinik.Menu
         {
 
             Faktura_Factory ff = new Faktura_Factory();
-            decimal test;
-            test = 0;
+            decimal indbetalt = 0;
             moms = 0;
             indkomst = 0;
             betaling = 0;
@@ -74,7 +67,7 @@ namespace Klinik.Menu
             var i = 1;
             var size = 20; //Default -------------------------------------
             var pageCount = 1;
-            List<tblFakturaReturn> x = new List<tblFakturaReturn>();
+            List<tblFakturaReturn> fakturaList;
             // The rows of an earlier fill are removed first, so a reload does not repeat them.
             System.Windows.Application.Current.Dispatcher.Invoke(DispatcherPriority.Send, new ThreadStart(delegate
             {
@@ -99,18 +92,18 @@ namespace Klinik.Menu
             {
                 if (type == 1)
                 {
-                    x = ff.GetFakturasWithPaging(staticData.IncomeDate, i, size, Faktura_Factory.FakturaGetType.ByYear);
+                    fakturaList = ff.GetFakturasWithPaging(staticData.IncomeDate, i, size, Faktura_Factory.FakturaGetType.ByYear);
                 }
                 else if (type == 2)
                 {
-                    x = ff.GetFakturasWithPaging(staticData.IncomeDate, i, size, Faktura_Factory.FakturaGetType.ByMonth);
+                    fakturaList = ff.GetFakturasWithPaging(staticData.IncomeDate, i, size, Faktura_Factory.FakturaGetType.ByMonth);
                 }
                 else
                 {
-                    x = ff.GetFakturasWithPaging(staticData.IncomeDate, i, size, Faktura_Factory.FakturaGetType.ByDay);
+                    fakturaList = ff.GetFakturasWithPaging(staticData.IncomeDate, i, size, Faktura_Factory.FakturaGetType.ByDay);
                 }
 
-                foreach (var faktura in x)
+                foreach (var faktura in fakturaList)
                 {
                     IncomeData data = new IncomeData();
 
@@ -120,13 +113,13 @@ namespace Klinik.Menu
                     // VAT on a net amount of 100, which is 25%.
                     data.WET = (faktura.fldPrice / 5).ToString();
                     // Only rows whose type is exactly "Faktura" count towards the VAT and income
-                    // totals. Every row still adds its paid-in amount to test.
+                    // totals. Every row still adds its paid-in amount to indbetalt.
                     if (faktura.fakturaType == "Faktura")
                     {
                         moms += faktura.fldPrice / 5;
                         indkomst += faktura.fldPrice;
                     }
-                    test += faktura.fldIndbetalt;
+                    indbetalt += faktura.fldIndbetalt;
                     data.Price = faktura.fldPrice.ToString();
                     data.FacturaNumber = faktura.fldFakturanr;
                     data.Date = faktura.fldDate;
@@ -139,16 +132,14 @@ namespace Klinik.Menu
                         // delegate.
                         System.Windows.Application.Current.Dispatcher.Invoke(DispatcherPriority.Send, new ThreadStart(delegate
                         {
-                            c = new SolidColorBrush(Colors.Green);
-                            data.BG = c;
+                            data.BG = new SolidColorBrush(Colors.Green);
                         }));
                     }
                     else
                     {
                         System.Windows.Application.Current.Dispatcher.Invoke(DispatcherPriority.Send, new ThreadStart(delegate
                         {
-                            c = new SolidColorBrush(Colors.Red);
-                            data.BG = c;
+                            data.BG = new SolidColorBrush(Colors.Red);
                         }));
                     }
 
@@ -170,7 +161,7 @@ namespace Klinik.Menu
             // Outstanding is the income from "Faktura" rows minus what was paid in on every row,
             // whatever its type. For example, two Faktura rows of 100 and 200 with 150 paid in
             // give 300 - 150 = 150.
-            betaling = indkomst - test;
+            betaling = indkomst - indbetalt;
 
             System.Windows.Application.Current.Dispatcher.Invoke(DispatcherPriority.Send, new ThreadStart(delegate
             {
@@ -243,8 +234,6 @@ namespace Klinik.Menu
         private void ExportToExcelEntireYearByWeek()
         {
             Faktura_Factory ff = new Faktura_Factory();
-            List<tblFakturaReturn> fakturaList = new List<tblFakturaReturn>();
-            fakturaList = ff.SearchFakturaByDate(staticData.IncomeDate, 0);
 
             // The COM instance is cast with "as", so anything that is not an Excel Application
             // comes back as null. In that case the export ends before any workbook is made.
@@ -290,8 +279,6 @@ namespace Klinik.Menu
         private void ExportToExcelEntireYearByMonth()
         {
             Faktura_Factory ff = new Faktura_Factory();
-            List<tblFakturaReturn> fakturaList = new List<tblFakturaReturn>();
-            fakturaList = ff.SearchFakturaByDate(staticData.IncomeDate, 0);
 
             Microsoft.Office.Interop.Excel.Application excelApp = Activator.CreateInstance(Marshal.GetTypeFromCLSID(new Guid("00024500-0000-0000-C000-000000000046"))) as Microsoft.Office.Interop.Excel.Application;
 
@@ -382,8 +369,6 @@ namespace Klinik.Menu
         private void ExportToExcelEntireYear()
         {
             Faktura_Factory ff = new Faktura_Factory();
-            List<tblFakturaReturn> fakturaList = new List<tblFakturaReturn>();
-            fakturaList = ff.SearchFakturaByDate(staticData.IncomeDate, 0);
 
             Microsoft.Office.Interop.Excel.Application excelApp = Activator.CreateInstance(Marshal.GetTypeFromCLSID(new Guid("00024500-0000-0000-C000-000000000046"))) as Microsoft.Office.Interop.Excel.Application;
 
@@ -398,8 +383,6 @@ namespace Klinik.Menu
             Microsoft.Office.Interop.Excel.Workbook wb = excelApp.Workbooks.Add(Microsoft.Office.Interop.Excel.XlWBATemplate.xlWBATWorksheet);
 
             ExportToExcel(ff.GetFakturasByYear(staticData.IncomeDate.Year), staticData.IncomeDate.Year.ToString(), wb);
-
-            object numberFormat = excelApp.get_Range("E2", Type.Missing).NumberFormat;
 
             excelApp.Visible = true;
 

@@ -12,10 +12,9 @@ namespace Klinik.Menu
         {
             InitializeComponent();
             Repo<tblSettings> _rtbSetting = new Repo<tblSettings>();
-            tblSettings _tSetting = new tblSettings();
             // Mail account settings are read from the settings row with id 2, the same row the
             // save button writes.
-            _tSetting = _rtbSetting.Get(2);
+            tblSettings _tSetting = _rtbSetting.Get(2);
             txtMail.Text = _tSetting.fldEmailAdresse;
             txtPass.Text = _tSetting.fldEmailPassword;
             txtPort.Text = _tSetting.fldSmtpPort;
@@ -36,10 +35,9 @@ namespace Klinik.Menu
         private void btnGem_Click(object sender, RoutedEventArgs e)
         {
             Repo<tblSettings> _rtbSetting = new Repo<tblSettings>();
-            tblSettings _tSetting = new tblSettings();
             // Load the stored row first so its other columns keep their values; only the four mail
             // fields come from the form.
-            _tSetting = _rtbSetting.Get(2);
+            tblSettings _tSetting = _rtbSetting.Get(2);
             _tSetting.fldEmailAdresse = txtMail.Text;
             _tSetting.fldEmailPassword = txtPass.Text;
             _tSetting.fldSmtp = txtServer.Text;

@@ -141,7 +141,6 @@ namespace Klinik.Menu
 
             string typed = txtApotek.Text;
             List<string> Sugestions = new List<string>();
-            Sugestions.Clear();
             foreach (string name in Names)
             {               
                 // The prefix match ignores case. An empty box matches nothing, so clearing the

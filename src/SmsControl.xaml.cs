@@ -276,7 +276,7 @@ namespace Klinik.Menu
 
         private void btn_SendMassSmstext_Click(object sender, RoutedEventArgs e)
         {
-            text = txtMassSmstext.Text.Replace(Environment.NewLine, "\n"); ;
+            text = txtMassSmstext.Text.Replace(Environment.NewLine, "\n");
 
             //backgroundworkeren startes og alle popups opdateres
             staticData.MassSmsPrepWorker.RunWorkerAsync(text);

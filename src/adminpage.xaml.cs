@@ -68,8 +68,6 @@ namespace Klinik.Menu
         public AdminPage()
         {
             InitializeComponent();
-            customer_factory c = new customer_factory();
-            
             FillTemplateGrid();
         }
         /// <summary>

@@ -23,7 +23,6 @@ namespace Klinik.Menu
         /// One-based page number, unlike the journal search screen.
         /// </summary>
         private int page = 1;
-        private int paymentId;
         private Repository.tblFaktura faktura;
 
         private int lastpage;
@@ -296,10 +295,9 @@ namespace Klinik.Menu
 
             bet.tblFakturaid = faktura.fldId;
             bet.fldBeloeb = beloeb;
-            bet.fldPayment = 1;
             bet.fldDate = DateTime.Now;
             // The payment type is stored as the combo index plus one.
-            bet.fldPayment = cmbBetalinger.SelectedIndex + 1; ;
+            bet.fldPayment = cmbBetalinger.SelectedIndex + 1;
 
             // The new remainder is written both on the payment row and on the invoice. faktura
             // must already be set by the "Delbetaling" selection.

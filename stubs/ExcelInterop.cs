@@ -12,7 +12,6 @@ namespace Microsoft.Office.Interop.Excel
     {
         bool Visible { get; set; }
         Workbooks Workbooks { get; }
-        Range get_Range(object from, object to);
     }
 
     public interface Workbooks
