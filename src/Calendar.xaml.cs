@@ -56,14 +56,14 @@ namespace Klinik.Menu
             // every month.
             btnMonth.Content = new DateTime(2015, selectedMonth, 1).ToString("MMMM", System.Globalization.CultureInfo.CreateSpecificCulture("da-DK"));                                    
             wpDays.Children.Clear();
-            for (int fil1 = 1; fil1 <= DateTime.DaysInMonth(selectedYear, selectedMonth); fil1++)
+            for (int day = 1; day <= DateTime.DaysInMonth(selectedYear, selectedMonth); day++)
             {
                 Button btnTag = new Button();
                 // The tag is a "Day:" prefix followed by a short date in the current culture.
                 // Income and btnDayClick parse it back in the same culture, so the format must
                 // stay in step on both sides.
-                btnTag.Tag = "Day:" + new DateTime(selectedYear, selectedMonth, fil1).ToShortDateString();
-                btnTag.Content = fil1;
+                btnTag.Tag = "Day:" + new DateTime(selectedYear, selectedMonth, day).ToShortDateString();
+                btnTag.Content = day;
                 btnTag.FontSize = 18;
                 btnTag.Width = 100;
                 btnTag.Height = 30;
@@ -167,23 +167,23 @@ namespace Klinik.Menu
                 // The repository is queried once per day shown, so the six-day view costs six
                 // queries.
                 System.Collections.Generic.List<tblAppointmentReturn> appointments = appointmentrepo.GetAppointmentByDate(date);
-                Border Score = new Border();
-                Score.BorderThickness = new Thickness(0, 0, 1, 0);
-                Score.BorderBrush = Brushes.Black;
+                Border border = new Border();
+                border.BorderThickness = new Thickness(0, 0, 1, 0);
+                border.BorderBrush = Brushes.Black;
                 StackPanel sp = new StackPanel();
-                Button DateTextBlock = new Button();
-                DateTextBlock.Width = 260;
-                DateTextBlock.Height = 36;
-                DateTextBlock.Content = date.ToShortDateString();
+                Button dateButton = new Button();
+                dateButton.Width = 260;
+                dateButton.Height = 36;
+                dateButton.Content = date.ToShortDateString();
                 // Clicking a day header (a left-click here) opens that day's income view through
                 // the same "Day:" tag format.
-                DateTextBlock.Tag = "Day:" + date.ToShortDateString();
-                DateTextBlock.Background = new SolidColorBrush(Color.FromRgb(212, 212, 217));
-                DateTextBlock.Padding = new Thickness(0, 5, 0, 5);
-                DateTextBlock.FontSize = 16;
-                DateTextBlock.FontWeight = FontWeights.Bold;
-                DateTextBlock.Click += new RoutedEventHandler(Income);
-                sp.Children.Add(DateTextBlock);
+                dateButton.Tag = "Day:" + date.ToShortDateString();
+                dateButton.Background = new SolidColorBrush(Color.FromRgb(212, 212, 217));
+                dateButton.Padding = new Thickness(0, 5, 0, 5);
+                dateButton.FontSize = 16;
+                dateButton.FontWeight = FontWeights.Bold;
+                dateButton.Click += new RoutedEventHandler(Income);
+                sp.Children.Add(dateButton);
                 ColumnDefinition colDef = new ColumnDefinition();
                 colDef.Width = new GridLength(260);
                 lwCalendar.ColumnDefinitions.Add(colDef);
@@ -209,9 +209,9 @@ namespace Klinik.Menu
                 }
 
 
-                Grid.SetColumn(Score, j);
-                Score.Child = sp;
-                lwCalendar.Children.Add(Score);
+                Grid.SetColumn(border, j);
+                border.Child = sp;
+                lwCalendar.Children.Add(border);
                 j++;
                 date = date.AddDays(1);
             }
@@ -240,9 +240,9 @@ namespace Klinik.Menu
                     Searchdate = a.fldDate;
                     j++;
 
-                    Border Score = new Border();
-                    Score.BorderThickness = new Thickness(0, 0, 1, 0);
-                    Score.BorderBrush = Brushes.Black;
+                    Border border = new Border();
+                    border.BorderThickness = new Thickness(0, 0, 1, 0);
+                    border.BorderBrush = Brushes.Black;
                     sp = new StackPanel();
                     // A new date starts a column of its own, which the later appointments of that
                     // date join. Search columns get a plain TextBlock header, so unlike the day
@@ -259,9 +259,9 @@ namespace Klinik.Menu
                     ColumnDefinition colDef = new ColumnDefinition();
                     colDef.Width = new GridLength(260);
                     lwCalendar.ColumnDefinitions.Add(colDef);
-                    Grid.SetColumn(Score, j);
-                    Score.Child = sp;
-                    lwCalendar.Children.Add(Score);
+                    Grid.SetColumn(border, j);
+                    border.Child = sp;
+                    lwCalendar.Children.Add(border);
                 }
                 string tekst = a.fldRowNumber.ToString();
                 if (a.fldRowNumber == 0)
@@ -325,42 +325,42 @@ namespace Klinik.Menu
         {
             // FindResource throws if "ArrowlessExpanderTemplate" cannot be resolved from this
             // control.
-            Expander Abi = new Expander()
+            Expander expander = new Expander()
             {
                 Style = (Style)this.FindResource("ArrowlessExpanderTemplate"),
                 Background = new SolidColorBrush(Color.FromRgb(192, 192, 192)),
                 Margin = new Thickness(0, 5, 0, 0),
                 Width = 250
             };
-            StackPanel dockpaneladd = new StackPanel();
+            StackPanel headerPanel = new StackPanel();
 
-            StackPanel spall = new StackPanel();
-            spall.Orientation = Orientation.Horizontal;
-            TextBlock Satzname = new TextBlock();
-            Satzname.Height = 40;
-            Satzname.Width = 60;
-            Satzname.Background = new SolidColorBrush(Color.FromRgb(212, 212, 212));
-            Satzname.FontSize = 18;
-            Satzname.FontWeight = FontWeights.Bold;
-            Satzname.TextAlignment = System.Windows.TextAlignment.Center;
-            Satzname.Padding = new Thickness(0, 8, 0, 0);
-            Satzname.Text = time;
-            spall.Children.Add(Satzname);
-            StackPanel spall2 = new StackPanel();
+            StackPanel timeAndName = new StackPanel();
+            timeAndName.Orientation = Orientation.Horizontal;
+            TextBlock timeText = new TextBlock();
+            timeText.Height = 40;
+            timeText.Width = 60;
+            timeText.Background = new SolidColorBrush(Color.FromRgb(212, 212, 212));
+            timeText.FontSize = 18;
+            timeText.FontWeight = FontWeights.Bold;
+            timeText.TextAlignment = System.Windows.TextAlignment.Center;
+            timeText.Padding = new Thickness(0, 8, 0, 0);
+            timeText.Text = time;
+            timeAndName.Children.Add(timeText);
+            StackPanel nameAndPhone = new StackPanel();
             TextBlock name1 = new TextBlock();
             name1.Margin = new Thickness(10, 0, 0, 0);
             name1.FontSize = 14;
             name1.VerticalAlignment = System.Windows.VerticalAlignment.Center;
             name1.Text = name;
-            spall2.Children.Add(name1);
+            nameAndPhone.Children.Add(name1);
             name1 = new TextBlock();
             name1.Margin = new Thickness(10, 0, 0, 0);
             name1.FontSize = 14;
             name1.VerticalAlignment = System.Windows.VerticalAlignment.Center;
             name1.Text = phone;
-            spall2.Children.Add(name1);
-            spall.Children.Add(spall2);
-            dockpaneladd.Children.Add(spall);
+            nameAndPhone.Children.Add(name1);
+            timeAndName.Children.Add(nameAndPhone);
+            headerPanel.Children.Add(timeAndName);
 
             TextBlock Taskdesc = new TextBlock();
             Taskdesc.Margin = new Thickness(5);
@@ -371,21 +371,21 @@ namespace Klinik.Menu
             Taskdesc.Width = 235;
             Taskdesc.Height = 50;
 
-            dockpaneladd.Children.Add(Taskdesc);
-            Abi.Header = dockpaneladd;
+            headerPanel.Children.Add(Taskdesc);
+            expander.Header = headerPanel;
 
-            Grid Folders1 = new Grid();
-            Folders1.Height = 27;
-            Folders1.Width = 248;
-            Folders1.Background = new SolidColorBrush(Color.FromRgb(192, 192, 192));
-            Folders1.HorizontalAlignment = System.Windows.HorizontalAlignment.Left;
-            Folders1.VerticalAlignment = System.Windows.VerticalAlignment.Top;
+            Grid buttonGrid = new Grid();
+            buttonGrid.Height = 27;
+            buttonGrid.Width = 248;
+            buttonGrid.Background = new SolidColorBrush(Color.FromRgb(192, 192, 192));
+            buttonGrid.HorizontalAlignment = System.Windows.HorizontalAlignment.Left;
+            buttonGrid.VerticalAlignment = System.Windows.VerticalAlignment.Top;
 
             RowDefinition rowD1 = new RowDefinition();
             rowD1.Height = new GridLength(27);
-            Folders1.RowDefinitions.Add(rowD1);
+            buttonGrid.RowDefinitions.Add(rowD1);
             StackPanel sp1 = new StackPanel();
-            // Folders1 defines only one row. Grid places an out-of-range row index in the last
+            // buttonGrid defines only one row. Grid places an out-of-range row index in the last
             // row, so sp1 ends up in row 0.
             Grid.SetRow(sp1, 1);
             sp1.VerticalAlignment = System.Windows.VerticalAlignment.Top;
@@ -453,9 +453,9 @@ namespace Klinik.Menu
             btnAdd.Content = imageAdd;
             sp1.Children.Add(btnAdd);
 
-            Folders1.Children.Add(sp1);
-            Abi.Content = Folders1;
-            return Abi;
+            buttonGrid.Children.Add(sp1);
+            expander.Content = buttonGrid;
+            return expander;
 
 
 
@@ -496,8 +496,8 @@ namespace Klinik.Menu
             // The popup opens before its fields are loaded. Every field is overwritten below, so
             // nothing is left over from a previous edit.
             EditPopUp.IsOpen = true;
-            appointment_Factory Repo = new appointment_Factory();
-            tblAppointments tappoint = Repo.Get(selectedApointment);
+            appointment_Factory repo = new appointment_Factory();
+            tblAppointments tappoint = repo.Get(selectedApointment);
 
             // A positive row number is shown as that number, and otherwise the time is shown as
             // HH:mm. AppointmentGem_Click reads the field back using the same split.
@@ -514,25 +514,25 @@ namespace Klinik.Menu
             // The list holds the animals currently linked to the appointment. On save, it becomes
             // the complete set of links.
             ApointmentAnimalList.Items.Clear();
-            System.Collections.Generic.List<tblAnimalReturn> references = Repo.GetAnimalsByApointmentId(selectedApointment);
+            System.Collections.Generic.List<tblAnimalReturn> references = repo.GetAnimalsByApointmentId(selectedApointment);
             foreach (tblAnimalReturn reference in references)
             {
-                Datatmp fold1 = new Datatmp();
-                fold1.fldId = reference.fldId;
-                fold1.ApointmentAddAnimalName = reference.fldName;
-                fold1.AnimalRaceAddApointment = reference.fldType;
-                fold1.fldReferenceId = reference.fldReferenceId;
-                ApointmentAnimalList.Items.Add(fold1);
+                Datatmp row = new Datatmp();
+                row.fldId = reference.fldId;
+                row.ApointmentAddAnimalName = reference.fldName;
+                row.AnimalRaceAddApointment = reference.fldType;
+                row.fldReferenceId = reference.fldReferenceId;
+                ApointmentAnimalList.Items.Add(row);
             }
 
             ApointmentAnimals.Items.Clear();   // Combobox cleaning
             Animal_Factory animalrepo = new Animal_Factory();
             // Index 0 is a placeholder with tag "0". The selection handler ignores index 0, so
             // resetting to it never adds an animal.
-            ComboBoxItem fold = new ComboBoxItem();
-            fold.Tag = "0";
-            fold.Content = "Vælg dyr";
-            ApointmentAnimals.Items.Add(fold);
+            ComboBoxItem comboItem = new ComboBoxItem();
+            comboItem.Tag = "0";
+            comboItem.Content = "Vælg dyr";
+            ApointmentAnimals.Items.Add(comboItem);
             // The combo box offers only the customer's animals that are not already in the list.
             // This check compares every animal with every linked reference.
             foreach (tblAnimal a in animalrepo.GetAnimalsByUserId(tappoint.tblCustomerfldId))
@@ -547,10 +547,10 @@ namespace Klinik.Menu
                 }
                 if (!exist)
                 {
-                    fold = new ComboBoxItem();
-                    fold.Tag = a.fldId.ToString();
-                    fold.Content = a.fldName;
-                    ApointmentAnimals.Items.Add(fold);
+                    comboItem = new ComboBoxItem();
+                    comboItem.Tag = a.fldId.ToString();
+                    comboItem.Content = a.fldName;
+                    ApointmentAnimals.Items.Add(comboItem);
 
                 }
             }
@@ -603,14 +603,14 @@ namespace Klinik.Menu
         private void btnMonth_Click(object sender, RoutedEventArgs e)
         {
             wpDays.Children.Clear();
-            for (int fil1 = 1; fil1 < 13; fil1++)
+            for (int month = 1; month < 13; month++)
             {
                 Button btnTag = new Button();
-                btnTag.Content = new DateTime(2015, fil1, 1).ToString("MMMM", System.Globalization.CultureInfo.CreateSpecificCulture("da-DK"));
+                btnTag.Content = new DateTime(2015, month, 1).ToString("MMMM", System.Globalization.CultureInfo.CreateSpecificCulture("da-DK"));
                 btnTag.FontSize = 18;
                 // This clamps as in the year buttons. For example, selectedDate 31 with month 4
                 // gives 30.
-                btnTag.Tag = "Month:" + new DateTime(selectedYear, fil1, Math.Min(selectedDate, DateTime.DaysInMonth(selectedYear, fil1))).ToShortDateString();
+                btnTag.Tag = "Month:" + new DateTime(selectedYear, month, Math.Min(selectedDate, DateTime.DaysInMonth(selectedYear, month))).ToShortDateString();
                 btnTag.Width = 100;
                 btnTag.Height = 30;
                 btnTag.Margin = new Thickness(5);
@@ -644,11 +644,11 @@ namespace Klinik.Menu
             wpDays.Children.Clear();
             // This shows the new month's days, but the calendar view is not rebuilt until a day is
             // clicked.
-            for (int fil1 = 1; fil1 <= DateTime.DaysInMonth(selectedYear, selectedMonth); fil1++)
+            for (int day = 1; day <= DateTime.DaysInMonth(selectedYear, selectedMonth); day++)
             {
                 Button btnTag = new Button();
-                btnTag.Tag = "Day:" + new DateTime(selectedYear, selectedMonth, fil1).ToShortDateString();
-                btnTag.Content = fil1;
+                btnTag.Tag = "Day:" + new DateTime(selectedYear, selectedMonth, day).ToShortDateString();
+                btnTag.Content = day;
                 btnTag.FontSize = 18;
                 btnTag.Width = 100;
                 btnTag.Height = 30;
@@ -710,8 +710,8 @@ namespace Klinik.Menu
             {
                 if (datePicker.SelectedDate != null)
                 {
-                    Repo<tblAppointments> Repo = new Repo<tblAppointments>();
-                    tblAppointments tmp = Repo.Get(selectedApointment);
+                    Repo<tblAppointments> repo = new Repo<tblAppointments>();
+                    tblAppointments tmp = repo.Get(selectedApointment);
                     tmp.fldDate = datePicker.SelectedDate.Value;
                     tmp.fldText = Appointmenttekst.Text;
 
@@ -745,7 +745,7 @@ namespace Klinik.Menu
                         }
                     }
 
-                    Repo.Update(tmp);
+                    repo.Update(tmp);
                     appointmentAnimalReferenceFactory refrep = new appointmentAnimalReferenceFactory();
                     // All links are deleted and rebuilt from the list, so animals removed in the
                     // popup are unlinked and added ones are linked.
