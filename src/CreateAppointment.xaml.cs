@@ -187,21 +187,21 @@ namespace Klinik.Menu
                         }
                     }
 
-                    int newAppointenmentId;
-                    Repo<tblAppointments> reppo = new Repo<tblAppointments>();
+                    int newAppointmentId;
+                    Repo<tblAppointments> appointmentRepo = new Repo<tblAppointments>();
                     // Insert's return value is used as the new appointment's id. The animal
                     // reference rows must be written after it so they can point at it.
-                    newAppointenmentId = reppo.Insert(tempApointment);
-                    Repo<tblAppointments_AnimalReferences> reppo1 = new Repo<tblAppointments_AnimalReferences>();
+                    newAppointmentId = appointmentRepo.Insert(tempApointment);
+                    Repo<tblAppointments_AnimalReferences> referenceRepo = new Repo<tblAppointments_AnimalReferences>();
 
                     // Each animal in the list becomes one reference row, and an empty list saves
                     // the appointment with no animals.
                     foreach (AdminPage.Datatmp a in ApointmentAnimalList.Items)
                     {
-                        tblAppointments_AnimalReferences tempappoint1 = new tblAppointments_AnimalReferences();
-                        tempappoint1.tblAnimalfldId = a.fldId;
-                        tempappoint1.tblAppointmentsfldId = newAppointenmentId;
-                        reppo1.Insert(tempappoint1);
+                        tblAppointments_AnimalReferences reference = new tblAppointments_AnimalReferences();
+                        reference.tblAnimalfldId = a.fldId;
+                        reference.tblAppointmentsfldId = newAppointmentId;
+                        referenceRepo.Insert(reference);
                     }
 
                     Switcher.Switch(new Menu.Default());

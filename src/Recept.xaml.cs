@@ -59,14 +59,14 @@ namespace Klinik.Menu
 
         private void FillTemplateGrid()
         {
-            template_factory TYFac = new template_factory();
+            template_factory templateFac = new template_factory();
             TemplateJournalItem_Factory FacTemplateItems = new TemplateJournalItem_Factory();
             Button templBtn;
 
             StackPanel container = new StackPanel();
             // Type 2 templates are the prescription templates. The same type is used for the
             // search and for the autocomplete entries.
-            foreach (tblTemplate temp in TYFac.GetAllByType(2))
+            foreach (tblTemplate temp in templateFac.GetAllByType(2))
             {
 
                 templBtn = new Button();
@@ -111,12 +111,12 @@ namespace Klinik.Menu
             // This runs on every keystroke and rebuilds the whole button list from the search
             // result.
             lwTemp.Children.Clear();
-            template_factory TYFac = new template_factory();
+            template_factory templateFac = new template_factory();
             TemplateJournalItem_Factory FacTemplateItems = new TemplateJournalItem_Factory();
             Button templBtn;
 
             StackPanel container = new StackPanel();
-            foreach (tblTemplate temp in TYFac.SearchTemplateByType(SearchTxttmp.Text, 2))
+            foreach (tblTemplate temp in templateFac.SearchTemplateByType(SearchTxttmp.Text, 2))
             {
 
                 templBtn = new Button();
@@ -376,9 +376,9 @@ namespace Klinik.Menu
 
                 // The image is added before the HTML is parsed, so it sits at the page origin
                 // beneath the text.
-                iTextSharp.text.Image jpg = iTextSharp.text.Image.GetInstance(AppDomain.CurrentDomain.BaseDirectory + "\\Grafik\\Untitled-1.png");
-                jpg.SetAbsolutePosition(0, 0); // activate the image path show in the left corner of the pdf
-                doc.Add(jpg);
+                iTextSharp.text.Image background = iTextSharp.text.Image.GetInstance(AppDomain.CurrentDomain.BaseDirectory + "\\Grafik\\Untitled-1.png");
+                background.SetAbsolutePosition(0, 0); // activate the image path show in the left corner of the pdf
+                doc.Add(background);
 
                 iTextSharp.tool.xml.XMLWorkerHelper worker = iTextSharp.tool.xml.XMLWorkerHelper.GetInstance();
 
@@ -590,8 +590,8 @@ namespace Klinik.Menu
         {
             if (txtSoegEjer.Text != "")
             {
-                var cusomerFactory = new customer_factory();
-                var customers = cusomerFactory.SearchCustomersByPhoneANDName(txtSoegEjer.Text, 0, false);
+                var customerFactory = new customer_factory();
+                var customers = customerFactory.SearchCustomersByPhoneANDName(txtSoegEjer.Text, 0, false);
 
                 // When no customer matches, the earlier animal list stays. Only the first matching
                 // customer's animals are listed.

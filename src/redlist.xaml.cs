@@ -73,7 +73,7 @@ namespace Klinik.Menu
             }
             lblPage.Content = "Side: " + page + "/" + lastpage;
             Repo<tblCustomer> cr = new Repo<tblCustomer>();
-            Repo<tblPayment> tbl = new Repo<tblPayment>();
+            Repo<tblPayment> paymentRepo = new Repo<tblPayment>();
             foreach (tblFakturaReturn tblF in ff.GetAllUnpaidFakturasWithPaging(page, 14, sort, sortAsc))
             {
                 FacturaList fl = new FacturaList();
@@ -103,7 +103,7 @@ namespace Klinik.Menu
                 fl.RedListPrice = tblF.fldPrice.ToString() + " kr.";
                 fl.RedListMissing = tblF.fldRestBetaling.ToString() + " kr.";
                 // Shows the invoice's stored payment status in the row dropdown.
-                fl.DropDown = tbl.Get(tblF.tblPaymentfldId).fldPayment;
+                fl.DropDown = paymentRepo.Get(tblF.tblPaymentfldId).fldPayment;
                 
                 fl.Id = tblF.fldId;
                 lstTest.Items.Add(fl);
@@ -175,14 +175,14 @@ namespace Klinik.Menu
         }
         private string GetDropBoxPath()
         {
-            string localAppDataPath = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
-            string localAppDataPath2 = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
+            string appDataPath = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
+            string localAppDataPath = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
             // Looks in roaming AppData first, then local AppData.
-            string dbPath = Path.Combine(localAppDataPath, "Dropbox\\host.db");
+            string dbPath = Path.Combine(appDataPath, "Dropbox\\host.db");
 
             if (!File.Exists(dbPath))
             {
-                dbPath = Path.Combine(localAppDataPath2, "Dropbox\\host.db");
+                dbPath = Path.Combine(localAppDataPath, "Dropbox\\host.db");
             }
 
             if (!File.Exists(dbPath))
